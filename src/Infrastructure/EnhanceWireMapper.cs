@@ -32,6 +32,11 @@ internal static class EnhanceWireMapper
         return new EnhanceSubscription(wire.Id, wire.PlanName, EnhanceMegabytes.ToBytes(diskspace?.Usage), EnhanceMegabytes.ToBytes(diskspace?.Total), EnhanceMegabytes.ToBytes(transfer?.Total));
     }
 
+    /// <summary>A deleted organisation is no customer, so it reads as none, as a missing one does.</summary>
+    public static EnhanceCustomer? ToCustomer(EnhanceOrgWire wire) => IsDeleted(wire.Status)
+        ? null
+        : new EnhanceCustomer(wire.Id, wire.Name, wire.Status == "suspended", wire.OwnerId, wire.OwnerLoginId);
+
     /// <summary>A deleted site has nothing the panel can serve, so it never becomes a fact to act on.</summary>
     public static EnhanceWebsite? ToWebsite(EnhanceWebsiteWire wire) => IsDeleted(wire.Status)
         ? null

@@ -76,7 +76,7 @@ internal static class EnhanceRoutes
     /// </summary>
     public static string WithQuery(
         string route,
-        IEnumerable<(string Name, string Value)> arguments)
+        params (string Name, string Value)[] arguments)
     {
         // The route must not already hold a query, since the first argument always opens with '?'.
         // Names go in unescaped and only values are encoded: ("q", "a b") on "logins" gives
