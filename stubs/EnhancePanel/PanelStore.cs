@@ -69,6 +69,7 @@ internal sealed class PanelStore(PanelSettings settings)
         return Results.NoContent();
     });
 
+    /// <summary>An unknown customer is answered 400, since the panel documents no 404 for this create.</summary>
     public IResult CreateLogin(Guid orgId, LoginBody body)
     {
         lock (_gate)
