@@ -33,7 +33,7 @@ internal static class EnhanceCreateInputs
             return false;
         }
         // Limits are 256 for the password and 128 for the package name and the holder's name.
-        if (!EnhanceText.IsSendable(context.Password, 256))
+        if (!EnhanceText.IsSendable(context.Password, EnhanceLimits.PasswordMaxLength))
         {
             reason = PanelRefusalReason.PasswordRejected;
             return false;
@@ -43,7 +43,7 @@ internal static class EnhanceCreateInputs
         {
             return false;
         }
-        if (!EnhanceText.IsSendable(context.Package.Name, 128))
+        if (!EnhanceText.IsSendable(context.Package.Name, EnhanceLimits.PlanNameMaxLength))
         {
             reason = PanelRefusalReason.PackageUnavailable;
             return false;
@@ -51,7 +51,7 @@ internal static class EnhanceCreateInputs
         // The holder's name is optional, rides as the login's name, and defaults to its own address
         var name = context.Client.Name;
         // A blank name is not checked, because it is replaced by the address below.
-        if (!string.IsNullOrWhiteSpace(name) && !EnhanceText.IsSendable(name, 128))
+        if (!string.IsNullOrWhiteSpace(name) && !EnhanceText.IsSendable(name, EnhanceLimits.DisplayNameMaxLength))
         {
             return false;
         }

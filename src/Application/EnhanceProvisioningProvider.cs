@@ -175,7 +175,7 @@ public sealed class EnhanceProvisioningProvider :
 
         // A name that cannot be sent within 128 characters cannot match a plan, so it is refused
         // as PackageNotFound before the server is asked.
-        if (!EnhanceText.IsSendable(target, 128))
+        if (!EnhanceText.IsSendable(target, EnhanceLimits.PlanNameMaxLength))
         {
             return Task.FromResult(
                 PanelActionResult.Refused(PanelRefusalReason.PackageNotFound));
@@ -249,7 +249,7 @@ public sealed class EnhanceProvisioningProvider :
     {
         // The new password is checked before the customer is looked up, so an unsendable value
         // costs no server call.
-        if (!EnhanceText.IsSendable(context.NewPassword, 256))
+        if (!EnhanceText.IsSendable(context.NewPassword, EnhanceLimits.PasswordMaxLength))
         {
             return Task.FromResult(
                 PanelActionResult.Refused(PanelRefusalReason.InvalidPassword));
@@ -476,9 +476,6 @@ public sealed class EnhanceProvisioningProvider :
         PanelListAccountsContext context,
         CancellationToken ct)
     {
-        // One entry past this size is read so the code can tell whether another page exists.
-        const int accountsPerPage = 25;
-
         if (!EnhanceAccountLevels.IsServed(context.Level))
         {
             return PanelAccountListResult.Refused(
@@ -501,10 +498,11 @@ public sealed class EnhanceProvisioningProvider :
             .Where(entry => context.Cursor is null
                             || string.CompareOrdinal(entry.Reference, context.Cursor) > 0)
             .OrderBy(entry => entry.Reference, StringComparer.Ordinal)
-            .Take(accountsPerPage + 1)
+            // One entry past the page size is read so the code can tell whether another page exists.
+            .Take(EnhanceLimits.AccountsPerPage + 1)
             .ToList();
 
-        var page = window.Take(accountsPerPage).ToList();
+        var page = window.Take(EnhanceLimits.AccountsPerPage).ToList();
         var accounts = new List<PanelAccount>(page.Count);
 
         foreach (var (customer, _) in page)
@@ -525,7 +523,7 @@ public sealed class EnhanceProvisioningProvider :
 
         // One customer has to be listed past the page for there to be another page, so a server
         // with exactly a page of customers is not handed an empty last page.
-        var next = window.Count > accountsPerPage
+        var next = window.Count > EnhanceLimits.AccountsPerPage
             ? page[^1].Reference
             : null;
 

@@ -22,9 +22,9 @@ public static class EnhanceAccountNames
                 Domain: context.DomainName is null || EnhanceDomains.IsValid(context.DomainName)),
             PanelAccountNameUse.ClientPanelSite => new PanelAccountNamesCheck(
                 Username: context.Username is null
-                    || EnhanceText.IsSendable(context.Username, 64),
+                    || EnhanceText.IsSendable(context.Username, EnhanceLimits.UsernameMaxLength),
                 Domain: context.DomainName is null
-                    || EnhanceText.IsSendable(context.DomainName, 253)),
+                    || EnhanceText.IsSendable(context.DomainName, EnhanceLimits.DomainMaxLength)),
             _ => throw new ArgumentOutOfRangeException(
                 nameof(context), context.Use, "Unknown account name use."),
         };

@@ -13,7 +13,7 @@ public static class EnhanceDomains
     public static bool IsValid(string domain)
     {
         // Without a dot, single-label names such as "localhost" fail; 253 is the DNS name limit.
-        if (string.IsNullOrEmpty(domain) || domain.Length > 253
+        if (string.IsNullOrEmpty(domain) || domain.Length > EnhanceLimits.DomainMaxLength
             || !domain.Contains(LabelSeparator))
             return false;
 
@@ -34,7 +34,7 @@ public static class EnhanceDomains
     /// </summary>
     private static bool IsValidLabel(string label)
     {
-        if (label.Length is > 63 or 0)
+        if (label.Length is > EnhanceLimits.DomainLabelMaxLength or 0)
             return false;
         if (label[0] == '-' || label[^1] == '-')
             return false;

@@ -21,11 +21,11 @@ public static class EnhanceEmails
     public static bool IsValid([NotNullWhen(true)] string? email)
     {
         // Bounded, whitespace-free, and a single `@`.
-        if (!EnhanceText.IsSendable(email, 254)
+        if (!EnhanceText.IsSendable(email, EnhanceLimits.EmailMaxLength)
             || email.Any(char.IsWhiteSpace))
             return false;
         int at = email.IndexOf(AtSign);
-        if (at < 1 || at != email.LastIndexOf(AtSign) || at > 64)
+        if (at < 1 || at != email.LastIndexOf(AtSign) || at > EnhanceLimits.EmailLocalPartMaxLength)
             return false;
 
         // The domain must contain a dot, so "user@localhost" fails.

@@ -42,7 +42,7 @@ public static class EnhanceLimits
     public const int TokenMaxLength = 4096;
 
     /// <summary>
-    /// The page size every LIST call asks for.
+    /// The number of accounts one page of the account listing holds.
     /// </summary>
     public const int AccountsPerPage = 25;
 }

@@ -13,7 +13,7 @@ public static class EnhanceUsernames
     public static bool IsValid(string? username)
     {
         // Only ASCII passes below, so 64 characters is also 64 bytes.
-        if (string.IsNullOrEmpty(username) || username.Length > 64)
+        if (string.IsNullOrEmpty(username) || username.Length > EnhanceLimits.UsernameMaxLength)
         {
             return false;
         }

@@ -65,7 +65,7 @@ public sealed class EnhanceEndpoint
             throw new EnhanceServerSettingException(EnhanceServerSetting.TokenMissing);
         // A blank token is reported as missing before this check, so a blank token never reaches
         // the format error.
-        if (!EnhanceText.IsSendable(token, 4096)
+        if (!EnhanceText.IsSendable(token, EnhanceLimits.TokenMaxLength)
             || token.Any(char.IsWhiteSpace))
             throw new EnhanceServerSettingException(EnhanceServerSetting.Token);
 
@@ -86,7 +86,7 @@ public sealed class EnhanceEndpoint
     private static Uri PanelAddressOf(PanelServerConnection server)
     {
         // 253 is the DNS limit on a full host name.
-        if (!EnhanceText.IsSendable(server.Hostname, 253))
+        if (!EnhanceText.IsSendable(server.Hostname, EnhanceLimits.DomainMaxLength))
             throw new EnhanceServerSettingException(EnhanceServerSetting.Address);
         try
         {
@@ -109,7 +109,7 @@ public sealed class EnhanceEndpoint
     {
         // An unusable public hostname is not an error; clients are sent to the panel address
         // instead.
-        if (!EnhanceText.IsSendable(server.PublicHostname, 253))
+        if (!EnhanceText.IsSendable(server.PublicHostname, EnhanceLimits.DomainMaxLength))
             return panelAddress;
         try
         {

@@ -6,8 +6,8 @@ namespace Renrelia.Hostpanel.Plugins.Enhance.Infrastructure.Configuration;
 internal static class EnhanceQueryKeys
 {
     /// <summary>
-    /// Offset and Limit together page each list walk; Limit carries AccountsPerPage, or 1 for the
-    /// customer count.
+    /// Offset and Limit together page each list walk; Limit carries the client's PageSize, or 1 for
+    /// the customer count.
     /// </summary>
     public const string Offset = "offset";
 
