@@ -74,7 +74,7 @@ internal sealed class EnhanceApiClient : IEnhanceApi
     {
         const EnhanceOperation operation = EnhanceOperation.VersionRead;
 
-        var call = new EnhanceCall(operation, HttpMethod.Get, "version", Body: null,
+        var call = new EnhanceCall(operation, HttpMethod.Get, EnhanceRoutes.Version, Body: null,
             NotFound: EnhanceNotFoundMeaning.Resource);
         var reply = await SendAsync(call, ct);
 
@@ -95,7 +95,7 @@ internal sealed class EnhanceApiClient : IEnhanceApi
         // A limit of one is enough, since the count comes from the page's total and not from the
         // items returned.
         var route = EnhanceRoutes.WithQuery(EnhanceRoutes.CustomersOf(_endpoint.OrganisationId),
-            ("limit", Number(1)));
+            (EnhanceQueryKeys.Limit, Number(1)));
         // Scoped to the configured organisation, so a 404 raises a settings failure instead of
         // returning.
         var call = new EnhanceCall(operation, HttpMethod.Get, route, Body: null,
@@ -200,7 +200,7 @@ internal sealed class EnhanceApiClient : IEnhanceApi
     public async Task<HttpStatusCode> DeleteCustomerAsync(Guid customerId, CancellationToken ct)
     {
         // Forcing the delete removes the organisation together with everything under it.
-        var route = EnhanceRoutes.WithQuery(EnhanceRoutes.Org(customerId), ("force", "true"));
+        var route = EnhanceRoutes.WithQuery(EnhanceRoutes.Org(customerId), (EnhanceQueryKeys.Force, EnhanceQueryKeys.True));
         var call = new EnhanceCall(EnhanceOperation.CustomerDelete, HttpMethod.Delete, route, Body: null,
             NotFound: EnhanceNotFoundMeaning.Resource);
         var reply = await SendAsync(call, ct);
@@ -215,7 +215,7 @@ internal sealed class EnhanceApiClient : IEnhanceApi
     public Task<EnhanceReply<Guid>> CreateLoginAsync(Guid customerId, EnhanceNewLogin login,
         CancellationToken ct) =>
         CreateGuidAsync(new EnhanceCall(EnhanceOperation.LoginCreate, HttpMethod.Post,
-            EnhanceRoutes.WithQuery("logins", ("orgId", customerId.ToString())),
+            EnhanceRoutes.WithQuery(EnhanceRoutes.Logins, (EnhanceQueryKeys.OrgId, customerId.ToString())),
             new EnhanceNewLoginWire(login.Email, login.DisplayName, login.Password),
             NotFound: EnhanceNotFoundMeaning.Resource), ct);
 
@@ -268,7 +268,7 @@ internal sealed class EnhanceApiClient : IEnhanceApi
     /// <param name="ct">The token that cancels the request.</param>
     public Task<EnhanceReply<Guid>> CreateMemberAsync(Guid customerId, Guid loginId, CancellationToken ct) =>
         CreateGuidAsync(new EnhanceCall(EnhanceOperation.MemberCreate, HttpMethod.Post,
-            EnhanceRoutes.MembersOf(customerId), new EnhanceNewMemberWire(loginId, ["SuperAdmin"]),
+            EnhanceRoutes.MembersOf(customerId), new EnhanceNewMemberWire(loginId, [EnhanceWireNames.RoleSuperAdmin]),
             NotFound: EnhanceNotFoundMeaning.Resource), ct);
 
     /// <summary>Puts the organisation in the hands of one of its members.</summary>
@@ -535,14 +535,14 @@ internal sealed class EnhanceApiClient : IEnhanceApi
             // and the last allowed page, 99, for offset 9,900.
             var query = new List<(string Name, string Value)>
             {
-                ("offset", Number(page * PageSize)),
-                ("limit", Number(PageSize)),
+                (EnhanceQueryKeys.Offset, Number(page * PageSize)),
+                (EnhanceQueryKeys.Limit, Number(PageSize)),
             };
             // The search goes along with every page, so the paging runs over the panel's filtered
             // listing.
             if (search is not null)
             {
-                query.Add(("search", search));
+                query.Add((EnhanceQueryKeys.Search, search));
             }
 
             // The query pairs are spread into the array the route builder takes.

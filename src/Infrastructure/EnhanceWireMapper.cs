@@ -1,4 +1,4 @@
-using Renrelia.Hostpanel.Plugins.Enhance.Domain; using Renrelia.Hostpanel.Plugins.Enhance.Domain.Enums; using Renrelia.Hostpanel.Plugins.Enhance.Domain.Exceptions; using Renrelia.Hostpanel.Plugins.Enhance.Infrastructure.Dtos;
+using Renrelia.Hostpanel.Plugins.Enhance.Domain; using Renrelia.Hostpanel.Plugins.Enhance.Domain.Enums; using Renrelia.Hostpanel.Plugins.Enhance.Domain.Exceptions; using Renrelia.Hostpanel.Plugins.Enhance.Infrastructure.Configuration; using Renrelia.Hostpanel.Plugins.Enhance.Infrastructure.Dtos;
 namespace Renrelia.Hostpanel.Plugins.Enhance.Infrastructure;
 /// <summary>Wire → domain. Nothing above the transport ever sees a DTO.</summary>
 internal static class EnhanceWireMapper
@@ -26,8 +26,8 @@ internal static class EnhanceWireMapper
 
         // Resource names match case-sensitively and the first match wins. A missing entry passes
         // null to ToBytes.
-        var diskspace = wire.Resources.FirstOrDefault(resource => string.Equals(resource.Name, "diskspace", StringComparison.Ordinal));
-        var transfer = wire.Resources.FirstOrDefault(resource => string.Equals(resource.Name, "transfer", StringComparison.Ordinal));
+        var diskspace = wire.Resources.FirstOrDefault(resource => string.Equals(resource.Name, EnhanceWireNames.ResourceDiskSpace, StringComparison.Ordinal));
+        var transfer = wire.Resources.FirstOrDefault(resource => string.Equals(resource.Name, EnhanceWireNames.ResourceTransfer, StringComparison.Ordinal));
         // Usage comes only from diskspace. Transfer contributes just its total.
         return new EnhanceSubscription(wire.Id, wire.PlanName, EnhanceMegabytes.ToBytes(diskspace?.Usage), EnhanceMegabytes.ToBytes(diskspace?.Total), EnhanceMegabytes.ToBytes(transfer?.Total));
     }
@@ -35,7 +35,7 @@ internal static class EnhanceWireMapper
     /// <summary>A deleted organisation is no customer, so it reads as none, as a missing one does.</summary>
     public static EnhanceCustomer? ToCustomer(EnhanceOrgWire wire) => IsDeleted(wire.Status)
         ? null
-        : new EnhanceCustomer(wire.Id, wire.Name, wire.Status == "suspended", wire.OwnerId, wire.OwnerLoginId);
+        : new EnhanceCustomer(wire.Id, wire.Name, wire.Status == EnhanceWireNames.StatusSuspended, wire.OwnerId, wire.OwnerLoginId);
 
     /// <summary>A deleted site has nothing the panel can serve, so it never becomes a fact to act on.</summary>
     public static EnhanceWebsite? ToWebsite(EnhanceWebsiteWire wire) => IsDeleted(wire.Status)
@@ -48,8 +48,8 @@ internal static class EnhanceWireMapper
     /// </summary>
     private static bool IsDeleted(string status) => status switch
     {
-        "deleted" => true,
-        "active" or "suspended" or "disabled" => false,
+        EnhanceWireNames.StatusDeleted => true,
+        EnhanceWireNames.StatusActive or EnhanceWireNames.StatusSuspended or EnhanceWireNames.StatusDisabled => false,
         _ => throw new EnhanceProtocolException(EnhanceFailureKind.MalformedAnswer, "The panel wrote an object status the plugin does not know."),
     };
 }
