@@ -234,8 +234,8 @@ public sealed class EnhanceProvisioningProvider :
                 // The change counts as applied only if the read-back returns at least one
                 // subscription and the first one carries the target plan name; otherwise the
                 // refusal uses the change's status.
-                return after.TryGetValue(out var current2) && current2.Count > 0
-                    && string.Equals(current2[0].PlanName, target, StringComparison.Ordinal)
+                return after.TryGetValue(out var listedAfter) && listedAfter.Count > 0
+                    && string.Equals(listedAfter[0].PlanName, target, StringComparison.Ordinal)
                         ? PanelActionResult.AlreadyDone()
                         : PanelActionResult.Refused(EnhanceRefusals.ForPlanChange(status));
             },

@@ -72,9 +72,7 @@ internal sealed class EnhanceApiClient : IEnhanceApi
     /// <param name="ct">The token that cancels the request.</param>
     public async Task<EnhanceReply<string>> GetVersionAsync(CancellationToken ct)
     {
-        const EnhanceOperation operation = EnhanceOperation.VersionRead;
-
-        var call = new EnhanceCall(operation, HttpMethod.Get, EnhanceRoutes.Version, Body: null,
+        var call = new EnhanceCall(EnhanceOperation.VersionRead, HttpMethod.Get, EnhanceRoutes.Version, Body: null,
             NotFound: EnhanceNotFoundMeaning.Resource);
         var reply = await SendAsync(call, ct);
 
@@ -90,15 +88,13 @@ internal sealed class EnhanceApiClient : IEnhanceApi
     /// <param name="ct">The token that cancels the request.</param>
     public async Task<EnhanceReply<int>> CountCustomersAsync(CancellationToken ct)
     {
-        const EnhanceOperation operation = EnhanceOperation.CustomersCount;
-
         // A limit of one is enough, since the count comes from the page's total and not from the
         // items returned.
         var route = EnhanceRoutes.WithQuery(EnhanceRoutes.CustomersOf(_endpoint.OrganisationId),
             (EnhanceQueryKeys.Limit, Number(1)));
         // Scoped to the configured organisation, so a 404 raises a settings failure instead of
         // returning.
-        var call = new EnhanceCall(operation, HttpMethod.Get, route, Body: null,
+        var call = new EnhanceCall(EnhanceOperation.CustomersCount, HttpMethod.Get, route, Body: null,
             NotFound: EnhanceNotFoundMeaning.Organisation);
         var reply = await SendAsync(call, ct);
 
@@ -150,9 +146,7 @@ internal sealed class EnhanceApiClient : IEnhanceApi
     /// <param name="ct">The token that cancels the request.</param>
     public async Task<EnhanceReply<EnhanceCustomer>> GetCustomerAsync(Guid customerId, CancellationToken ct)
     {
-        const EnhanceOperation operation = EnhanceOperation.CustomerRead;
-
-        var call = new EnhanceCall(operation, HttpMethod.Get, EnhanceRoutes.Org(customerId), Body: null,
+        var call = new EnhanceCall(EnhanceOperation.CustomerRead, HttpMethod.Get, EnhanceRoutes.Org(customerId), Body: null,
             NotFound: EnhanceNotFoundMeaning.Resource);
         var reply = await SendAsync(call, ct);
         if (!reply.TryGetValue(out var body))
@@ -374,9 +368,7 @@ internal sealed class EnhanceApiClient : IEnhanceApi
     /// <param name="ct">The token that cancels the request.</param>
     public async Task<EnhanceReply<int>> CreateSubscriptionAsync(Guid customerId, int planId, CancellationToken ct)
     {
-        const EnhanceOperation operation = EnhanceOperation.SubscriptionCreate;
-
-        var call = new EnhanceCall(operation, HttpMethod.Post,
+        var call = new EnhanceCall(EnhanceOperation.SubscriptionCreate, HttpMethod.Post,
             EnhanceRoutes.CustomerSubscriptionsOf(_endpoint.OrganisationId, customerId),
             new EnhanceNewSubscriptionWire(planId), NotFound: EnhanceNotFoundMeaning.Resource);
         var reply = await SendAsync(call, ct);
@@ -411,9 +403,7 @@ internal sealed class EnhanceApiClient : IEnhanceApi
     /// <param name="ct">The token that cancels the request.</param>
     public async Task<EnhanceReply<long>> GetBandwidthAsync(Guid customerId, int subscriptionId, CancellationToken ct)
     {
-        const EnhanceOperation operation = EnhanceOperation.BandwidthRead;
-
-        var call = new EnhanceCall(operation, HttpMethod.Get,
+        var call = new EnhanceCall(EnhanceOperation.BandwidthRead, HttpMethod.Get,
             EnhanceRoutes.BandwidthOf(customerId, subscriptionId), Body: null,
             NotFound: EnhanceNotFoundMeaning.Resource);
         var reply = await SendAsync(call, ct);
