@@ -24,11 +24,11 @@ public static class EnhanceReference
     private const int ReferenceLength = 36;
 
     /// <summary>
-    /// Reads an order's reference, where nothing at all is no website rather than an error.
+    /// Reads an order's reference, where nothing at all is no customer rather than an error.
     /// </summary>
     /// <param name="reference">The reference the order carries, or <see langword="null" /> for none.</param>
-    /// <param name="id">The website the reference names, when there is one.</param>
-    /// <returns><see langword="true" /> when the reference names a website.</returns>
+    /// <param name="id">The customer the reference names, when there is one.</param>
+    /// <returns><see langword="true" /> when the reference names a customer.</returns>
     public static bool TryParse(string? reference, out Guid id)
     {
         // The length test turns away braced, parenthesised or oversized input before parsing. The
@@ -48,7 +48,7 @@ public static class EnhanceReference
     /// <summary>
     /// Writes an id the way Enhance expects to be given one.
     /// </summary>
-    /// <param name="id">The website's id.</param>
+    /// <param name="id">The customer's id.</param>
     /// <returns>The id in <see cref="GuidFormat" />.</returns>
     public static string Format(Guid id) => id.ToString(GuidFormat);
 }

@@ -281,7 +281,7 @@ internal sealed class EnhanceApiClient : IEnhanceApi
 
     /// <summary>Gives a login a new password.</summary>
     /// <param name="loginId">The login to set the password on.</param>
-    /// <param name="password">The customer's current password, taken from the service.</param>
+    /// <param name="password">The new password.</param>
     /// <param name="ct">The token that cancels the request.</param>
     public async Task<HttpStatusCode> SetLoginPasswordAsync(Guid loginId, string password, CancellationToken ct)
     {
